@@ -29,7 +29,7 @@ namespace PartGroupsEditor
                 bounds.Width -= SystemParameters.VerticalScrollBarWidth;
             if (hsbVis == Visibility.Visible)
                 bounds.Height -= SystemParameters.HorizontalScrollBarHeight;
-            startDrag = bounds.Contains(startPoint);
+            startDrag = bounds.Contains(e.GetPosition(this));
 
             base.OnMouseDown(e);
         }
