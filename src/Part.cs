@@ -85,7 +85,7 @@ namespace PartGroupsEditor
                 {
                     try
                     {
-                        part = new Part(Path.GetFileName(addon), Path.Combine(path, "Parts", file));
+                        part = new Part(addon == "<legacy>" ? addon : Path.GetFileName(addon), Path.Combine(path, "Parts", file));
                         if (cache.Contains(part.Name))
                         {
                             Log.WriteLine("Redefinition of part '" + file + "'");
