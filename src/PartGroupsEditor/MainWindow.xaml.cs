@@ -484,7 +484,7 @@ namespace PartGroupsEditor
 			}
 			catch
 			{
-				MessageBox.Show(this, "Error saving configuration!", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+				MessageBox.Show(this, "Error saving configuration!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 			}
 		}
 
@@ -511,7 +511,7 @@ namespace PartGroupsEditor
 			String text = "How to use:\r\n\r\n" +
 				"Left panel show all available parts, right panel shows filter groups and structure. Use the context menu on the right panel to create, rename " +
 				" and remove elements and drag and drop one or more parts from left to right to assign them to particular group.\r\n\r\nSave and have fun.";
-			MessageBox.Show(this, text, "Help", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+			MessageBox.Show(this, text, "Help", MessageBoxButton.OK, MessageBoxImage.Information);
 		}
 	}
 }
